@@ -17,7 +17,7 @@ public class Common
     public static int fMC;
     public static int nMax;
     public static int pri; // for priority
-    public static string homeDir;
+    public static string homeDir = Environment.CurrentDirectory;
     public static string nL;
     public Common() { nL = Environment.NewLine; }
 
@@ -210,7 +210,7 @@ public class Common
         i = st.IndexOf("\"", 1);
         if (i <= 0) i = st.Length;
         fName = st.Substring(1, i - 1);
-        DelNPBls(ref st, i);
+        DelNPBls(ref st, i + 1);
         return fName;
         }
 
