@@ -199,17 +199,17 @@ public class MultiID
   static void DivMag( MultiUI x, MultiUI y, out Int32 [] q, out Int32 [] r )
   {
     Int32 nx = Len( x ), ny = Len( y ), i, j;
-    q = new Int32[nx];
-    if( ny == 1 )
-    {
-      r = new Int32[] { (Int32)DivWords( x.V, nx, y.V[0], q ) };
-      return;
-    }
     if( nx < ny )
     {
       q = new Int32[1];
       r = new Int32[nx];
       Array.Copy( x.V, r, nx );
+      return;
+    }
+    q = new Int32[nx];
+    if( ny == 1 )
+    {
+      r = new Int32[] { (Int32)DivWords( x.V, nx, y.V[0], q ) };
       return;
     }
     // Both are multiplied by f, which brings the divisor's top word to baseM/2 or above.
