@@ -472,12 +472,12 @@ public class MultiID
 
   // Power
 
-  // a * c, reduced modulo m when m is not 0
-  static MultiSI MulMB( MultiSI a, MultiSI c, MultiSI m )
+  // a * c, reduced modulo m when mod is set
+  static MultiSI MulMB( MultiSI a, MultiSI c, MultiSI m, bool mod )
   {
     MultiSI p = new MultiSI( a.N + c.N );
     MulSI( a, c, p );
-    if( m != 0 )
+    if( mod )
       ModSI( p, m, p );
     return p;
   }
@@ -497,7 +497,8 @@ public class MultiID
     Array.Copy( y.V, e, ne );
     MultiSI b = new MultiSI( x.N ), r = Ex( 1 );
     SetToSI( x, b );
-    if( m != 0 )
+    bool mod = m != 0;
+    if( mod )
     {
       ModSI( b, m, b );
       ModSI( r, m, r );
@@ -507,11 +508,11 @@ public class MultiID
     while( !muErr && !muAbort && (ne > 1 || e[0] != 0) )
     {
       if( DivWords( e, ne, 2, e ) != 0 )
-        r = MulMB( r, b, m );
+        r = MulMB( r, b, m, mod );
       if( e[ne-1] == 0 && ne > 1 )
         ne--;
       if( ne > 1 || e[0] != 0 )
-        b = MulMB( b, b, m );
+        b = MulMB( b, b, m, mod );
     }
     if( muErr || muAbort )
       ClearSI( z );
