@@ -233,7 +233,7 @@ public class Common
         // so everything from the period on is cut off.
         i = fName.IndexOf(":.");
         if (i < 0) i = fName.IndexOf("\\.");
-        if (i >= 0) fName = fName.Substring(0, i);
+        if (i >= 0) fName = fName.Substring(0, i + 1);
         }
 
     public static void WCurDir(string fName)
@@ -294,6 +294,7 @@ public class Common
             {     // Maybe no memory is available.
             H = GC.GetTotalMemory(false); // Heap memory used
             st = efr.Message + ", M = " + n + ", v set to zero, Memory used = " + H;
+            ReportError("ReDimPreserve", st);
             v = new int[2];
             }
         }

@@ -383,15 +383,17 @@ public class MultiSI : MultiUI
   }
   public static MultiSI operator ++ ( MultiSI x )
   {
-    // ++ and -- change x in place and return the same instance, so every reference to x sees the
-    // new value.
-    MultiID.RAdd1SI(1, x);
-    return x;
+    // ++ and -- return a new instance one digit longer, so x and other references to it keep
+    // their value.
+    MultiSI result = new MultiSI(x.N+1);
+    MultiID.Add1SI( x, 1, result );
+    return result;
   }
   public static MultiSI operator -- ( MultiSI x )
   {
-    MultiID.RAdd1SI(-1, x);
-    return x;
+    MultiSI result = new MultiSI(x.N+1);
+    MultiID.Add1SI( x, -1, result );
+    return result;
   }
   public override bool Equals( Object o)
   {

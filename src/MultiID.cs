@@ -384,11 +384,6 @@ public class MultiID
     AddSI( x, Ex( d ), z );
   }
 
-  public static void RAdd1SI( Int32 d, MultiSI z )
-  {
-    Add1SI( z, d, z );
-  }
-
   public static void ChSSI( MultiSI z )
   {
     z.S = !z.S && !IsZero( z );

@@ -148,6 +148,11 @@ public class CommonTests
     Assert.Equal( new[] { 1, 2, 3, 0, 0 }, v );
     Common.ReDimPreserve( ref v, 2 );
     Assert.Equal( new[] { 1, 2 }, v );
+
+    MultiID.muErr = false;
+    string s = Output( () => Common.ReDimPreserve( ref v, -1 ) );
+    Assert.True( MultiID.muErr );
+    Assert.Contains( "ReDimPreserve: ", s );
   }
 }
 }
