@@ -383,17 +383,13 @@ public class MultiSI : MultiUI
   }
   public static MultiSI operator ++ ( MultiSI x )
   {
-    // ++ and -- return a new instance one digit longer, so x and other references to it keep
+    // ++ and -- return a new instance, as x + 1 does, so x and other references to it keep
     // their value.
-    MultiSI result = new MultiSI(x.N+1);
-    MultiID.Add1SI( x, 1, result );
-    return result;
+    return x + 1;
   }
   public static MultiSI operator -- ( MultiSI x )
   {
-    MultiSI result = new MultiSI(x.N+1);
-    MultiID.Add1SI( x, -1, result );
-    return result;
+    return x - 1;
   }
   public override bool Equals( Object o)
   {
