@@ -28,9 +28,9 @@ namespace MyNamespace {
             sqrt1O2 = Math.Sqrt(0.5);
             // pi/4, and below it the cosine and sine of pi/8, which are the twiddles of the
             // length-16 block in FHT0.
-            piO4 = 0.7853981633974483;
-            cosPiO8 = Math.Cos(0.39269908169872414);
-            sinPiO8 = Math.Sin(0.39269908169872414);
+            piO4 = Math.PI / 4;
+            cosPiO8 = Math.Cos(Math.PI / 8);
+            sinPiO8 = Math.Sin(Math.PI / 8);
             bitsPerInt = 32;
         }
 
