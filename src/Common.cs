@@ -304,8 +304,8 @@ public class Common
         int i, ii;
         if (iL == 0) return;
         if (iL < 0) { ShiftR(-iL, z); return; }
-        if (iL > (long)(2147483647)) iL = 2147483647;
-        if (iL< -(long)(2147483648)) iL = -2147483648;
+        if (iL > int.MaxValue) iL = int.MaxValue;
+        if (iL < int.MinValue) iL = int.MinValue;
         ii = (int)iL; // iL is long and can be anything; ii fits in an int
         // z.M is the capacity of V and z.N the words in use, so the shifted value must fit within
         // M - N spare words, else z is cleared.
@@ -327,8 +327,8 @@ public class Common
         int i, ii;
         if (iR == 0) return;
         if (iR < 0) { ShiftL(-iR, z); return; }
-        if (iR > (int)(2147483647)) iR = 2147483647;
-        if (iR<-(long)(2147483648)) iR = -2147483648;
+        if (iR > int.MaxValue) iR = int.MaxValue;
+        if (iR < int.MinValue) iR = int.MinValue;
         ii = (int)iR;
         // Shifting by z.N or more words discards every word, leaving zero.
         if (ii >= z.N)
