@@ -39,7 +39,7 @@ public class Common
         {
         bool ok1, ok2;
         string stEx1, stEx2 = "";
-        string curDir = Environment.CurrentDirectory.ToString();
+        string curDir = Environment.CurrentDirectory;
         if (!quiet) DoubleSpace();
         dir = curDir;
         inF = null;
@@ -99,7 +99,7 @@ public class Common
             }
         catch (Exception efr)
             {
-            stEx = efr.Message.ToString();
+            stEx = efr.Message;
             return false;
             }
         }
@@ -175,7 +175,7 @@ public class Common
         try
             {
             if (!quiet) DoubleSpace();
-            curDir = Environment.CurrentDirectory.ToString();
+            curDir = Environment.CurrentDirectory;
             // Asking for the folder already current is treated as no change.
             if (fName == curDir) fName = "";
             if (fName != "") Directory.SetCurrentDirectory(fName);
@@ -188,11 +188,11 @@ public class Common
             {
             if (!quiet)
                 {
-                if (Environment.CurrentDirectory.ToString() != curDir)
+                if (Environment.CurrentDirectory != curDir)
                     {
-                    MultiID.WriteTLn("Directory changed to \"" + Environment.CurrentDirectory.ToString() + '"');
+                    MultiID.WriteTLn("Directory changed to \"" + Environment.CurrentDirectory + '"');
                     }
-                else MultiID.WriteTLn("Directory not changed \"" + Environment.CurrentDirectory.ToString() + '"');
+                else MultiID.WriteTLn("Directory not changed \"" + Environment.CurrentDirectory + '"');
                 MultiID.WriteTLn("Home directory is \"" + homeDir + '"');
                 }
             }
