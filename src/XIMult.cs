@@ -17,7 +17,7 @@ namespace MyNamespace {
         public static void FHTnLdn (int xN, int yN, out int n, out int ldn) {
         // n >= 2*max(xN,yN) not 2*(xN+yN)
             int maxN = 2 * Math.Max (xN, yN);
-            ldn = (int)Math.Ceiling (Math.Log ((double)maxN, 2.0));
+            ldn = (int)Math.Ceiling (Math.Log (maxN, 2.0));
             n = 1 << ldn;
 
             // The ceiling of log2 gives n < 2*maxN unless the floating-point log lands just above
