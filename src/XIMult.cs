@@ -271,7 +271,7 @@ namespace MyNamespace {
         /// after z is written, so XIMul supplies a separate z when the operands alias.
         /// </summary>
         public static void XISquare (MultiUI x, MultiUI z) {
-            int sumDig, sumDigProd, i, mresSq, mre;
+            int sumDig, sumDigProd, i, mres;
 
             int mud = -1;
             double radix, maxError;
@@ -386,20 +386,20 @@ namespace MyNamespace {
                     z.N = tmn;
                 }
                 else if (mud < 2) {
-                    for (i = 0, mresSq = 0; i < tmn; i++) {
-                        z.V[i] = (int)f[mresSq + 1] * MultiID.baseMr +
-                                 (int)f[mresSq];
-                        mresSq = mresSq + 2;
+                    for (i = 0, mres = 0; i < tmn; i++) {
+                        z.V[i] = (int)f[mres + 1] * MultiID.baseMr +
+                                 (int)f[mres];
+                        mres = mres + 2;
                     }
                     if (z.V[tmn - 1] == 0)
                         tmn -= 1;
                     z.N = tmn;
                 }
                 else {
-                    for (i = 0, mre = 0; i < tmn; i++) {
-                        z.V[i] = (int)f[mre + 3] * 1000000 + (int)f[mre + 2] * 10000 +
-                           (int)f[mre + 1] * 100 + (int)f[mre];
-                        mre = mre + 4;
+                    for (i = 0, mres = 0; i < tmn; i++) {
+                        z.V[i] = (int)f[mres + 3] * 1000000 + (int)f[mres + 2] * 10000 +
+                           (int)f[mres + 1] * 100 + (int)f[mres];
+                        mres = mres + 4;
                     }
                     if (z.V[tmn - 1] == 0)
                         tmn -= 1;
